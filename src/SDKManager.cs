@@ -178,6 +178,7 @@ public class SDKManager : MonoBehaviour
         }
         else if ((string)obj == "200")
         {
+            bFsCd = true;
             GameControl.instance.SetGObyState();
         }
         else if ((string)obj == "300")

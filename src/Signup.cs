@@ -34,6 +34,8 @@ public class Signup : MonoBehaviour
         string dateTimeString = www.text.Split('=')[1].Substring(0, 10);
         today = GetTime(dateTimeString);
         Debug.Log(today);
+        // With nothing saved, DateTime.MinValue is used, so the first sign-in never matches today.
+        signData = DateTime.Parse(PlayerPrefs.GetString(SignDataPrefs, DateTime.MinValue.ToString()));
         // Deletes the saved sign-in state when NeedClean holds.
         if (NeedClean())
         {
@@ -41,8 +43,6 @@ public class Signup : MonoBehaviour
             PlayerPrefs.DeleteKey(SignDataPrefs);
         }
         signNum = PlayerPrefs.GetInt(SignNumPrefs, 0);
-        // With nothing saved, DateTime.MinValue is used, so the first sign-in never matches today.
-        signData = DateTime.Parse(PlayerPrefs.GetString(SignDataPrefs, DateTime.MinValue.ToString()));
         RefreshView();
     }
     // Start is called before the first frame update
@@ -101,10 +101,11 @@ public class Signup : MonoBehaviour
     {
         var mondayToday = GetMonday(today);
         var mondayPrev = GetMonday(signData);
-        return IsOneDay(mondayToday, mondayPrev);
+        return !IsOneDay(mondayToday, mondayPrev);
     }
     private void UserGift()
     {
+        GetSignReward();
     }
     // Update is called once per frame
     private void Update()

@@ -9,7 +9,8 @@ public class WallScript : MonoBehaviour
         _Normal,
         _Danger,
         _Strech,
-        _Trick
+        _Trick,
+        _Dizz
     }
     public WallType type;
     RaycastHit[] fwdHits;
