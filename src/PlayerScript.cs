@@ -312,6 +312,9 @@ public class PlayerScript : MonoBehaviour
                     TrapScript trap = dwnHit.collider.gameObject.GetComponent<TrapScript>();
                     if (!trap.bStepped)
                     {
+                        // This marks the trap used so it fires only once, the types that return
+                        // below included.
+                        trap.bStepped = true;
                         TrapScript.TrapType type = dwnHit.collider.gameObject.GetComponent<TrapScript>().type;
                         switch (type)
                         {
@@ -351,9 +354,6 @@ public class PlayerScript : MonoBehaviour
                                 StartCoroutine(Jump(transform.position, new Vector3(transform.position.x, transform.position.y, transform.position.z - nbcount)));
                                 return;
                         }
-                        // This marks the trap used so it fires only once. Types that return above
-                        // leave the state change they made in charge instead.
-                        trap.bStepped = true;
                     }
                 }
                 if ((buffState & PlayerBuff._Magni) > 0)

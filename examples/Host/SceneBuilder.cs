@@ -263,8 +263,10 @@ public static class SceneBuilder
 
     static Signup SignPanel(Transform canvas)
     {
-        GameObject panel = Make("Sign", canvas, false);
-        Signup sign = panel.AddComponent<Signup>();
+        // The module stays active, so its coroutines outlive the panel it closes.
+        GameObject module = Make("SignModule", canvas);
+        GameObject panel = Make("Sign", module.transform, false);
+        Signup sign = module.AddComponent<Signup>();
         sign.panel = panel;
         sign.skip = Make("Skip", panel.transform);
         sign.dbReward = Make("Double", panel.transform).AddComponent<Button>();
