@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static P;
+using static PlayHelpers;
 using static PlayerScript;
 using GS = GameControl.GameState;
 
@@ -10,18 +10,18 @@ using GS = GameControl.GameState;
 /// elements put on a face as GameControl.AddSegment does. The runner starts at z 0 on face 0 and
 /// runs +z at 3 units/s; the track turns at 3 s.
 /// </summary>
-static class P
+static class PlayHelpers
 {
-    public static PlayerScript R => Scene.Runner;
-    public static GameControl G => GameControl.instance;
-    public static float Z => R.transform.position.z;
-    public static int Rd(float f) => (int)System.Math.Round(f);
-    public static bool Has(PlayerBuff b) => (R.buffState & b) != 0;
+    public static PlayerScript Runner => Scene.Runner;
+    public static GameControl Control => GameControl.instance;
+    public static float RunnerZ => Runner.transform.position.z;
+    public static int Round(float f) => (int)System.Math.Round(f);
+    public static bool Has(PlayerBuff b) => (Runner.buffState & b) != 0;
     public static void Run(float s) => EngineLoop.Run(s);
     public static bool Until(System.Func<bool> f, float s = 3) => EngineLoop.RunUntil(f, s);
 
     /// <summary>n plain segments, with code c at segment i for each pair i, c.</summary>
-    public static int[] T(int n, params int[] at)
+    public static int[] Codes(int n, params int[] at)
     {
         int[] t = Enumerable.Repeat(1, n).ToArray();
         for (int k = 0; k < at.Length; k += 2) t[at[k]] = at[k + 1];
@@ -36,9 +36,9 @@ static class P
         return gc;
     }
 
-    public static Transform Seg(int i) => G.raceTrack.GetChild(0).GetChild(i);
+    public static Transform Seg(int i) => Control.raceTrack.GetChild(0).GetChild(i);
     public static Transform On(int i, int f) => Seg(i).GetChild(f).GetChild(0);
-    public static Transform Put(int i, int f, int e) => Object.Instantiate(G.trackElement[e], Seg(i).GetChild(f));
+    public static Transform Put(int i, int f, int e) => Object.Instantiate(Control.trackElement[e], Seg(i).GetChild(f));
 
     public static int Coins(int i)
     {
@@ -52,16 +52,16 @@ static class P
     /// <summary>The runner dies: the _Die step runs in the next frame.</summary>
     public static void Die()
     {
-        R.state = PlayerState._Die;
+        Runner.state = PlayerState._Die;
         EngineLoop.Step();
     }
 
     /// <summary>Z of the landing less the trap's segment.</summary>
     public static int Hop(int trap)
     {
-        Until(() => R.state == PlayerState._Jump, 2);
-        Until(() => R.state != PlayerState._Jump, 2);
-        return Rd(Z - trap);
+        Until(() => Runner.state == PlayerState._Jump, 2);
+        Until(() => Runner.state != PlayerState._Jump, 2);
+        return Round(RunnerZ - trap);
     }
 }
 
@@ -70,43 +70,43 @@ public class RunTests
     [Fact]
     public void RunnerRunsPicksUpCoinsAndTheTrackTurns()
     {
-        GameControl gc = Play(T(20, 2, 2, 4, 3));
+        GameControl gc = Play(Codes(20, 2, 2, 4, 3));
         int c0 = gc.coinNum;
         Run(1);
-        Assert.InRange(Z, 2.8f, 3.2f);
+        Assert.InRange(RunnerZ, 2.8f, 3.2f);
         Transform cam = Camera.main.transform;
-        Assert.True((cam.position - (R.transform.position - cam.forward * 5)).magnitude < 0.01f);
+        Assert.True((cam.position - (Runner.transform.position - cam.forward * 5)).magnitude < 0.01f);
         Assert.Equal(c0 + 1, gc.coinNum);
         Assert.Equal(gc.coinNum.ToString(), gc.coinTxt.text);
         Assert.Equal(gc.coinNum.ToString(), gc.coinTxt_cho.text);
         Run(2.1f);
         Assert.Equal(0, Seg(4).GetChild(0).childCount);
         for (int i = 10; i < 19; i++) Assert.Equal(1, Coins(i));
-        Assert.Equal(-1, Rd(gc.raceTrack.up.x));
+        Assert.Equal(-1, Round(gc.raceTrack.up.x));
         gc.RetryLevel();
         EngineLoop.Step();
-        Assert.True((cam.position - (R.transform.position - cam.forward * 5)).magnitude < 0.01f);
+        Assert.True((cam.position - (Runner.transform.position - cam.forward * 5)).magnitude < 0.01f);
     }
 
     [Fact]
     public void TrackTurnsForthThenBackButNotWhileLocked()
     {
-        GameControl gc = Play(T(30));
+        GameControl gc = Play(Codes(30));
         gc.rotChangeRate = 1;
         Run(1.1f);
-        Assert.Equal(-1, Rd(gc.raceTrack.up.x));
+        Assert.Equal(-1, Round(gc.raceTrack.up.x));
         Run(1);
-        Assert.Equal(1, Rd(gc.raceTrack.up.y));
-        R.AddBuff(PlayerBuff._LockRo);
+        Assert.Equal(1, Round(gc.raceTrack.up.y));
+        Runner.AddBuff(PlayerBuff._LockRo);
         Run(1);
-        Assert.Equal(1, Rd(gc.raceTrack.up.y));
+        Assert.Equal(1, Round(gc.raceTrack.up.y));
         Assert.False(gc.floorAnim.isPlaying);
     }
 
     [Fact]
     public void TreasureFillsFifteenRowsWhereALaneIsFree()
     {
-        Play(T(20, 1, 3));
+        Play(Codes(20, 1, 3));
         for (int f = 0; f < 4; f++) { Put(10, f, 2); Put(5, f, 4); }
         Transform box = On(1, 0);
         Assert.True(Until(() => box == null, 1));
@@ -119,12 +119,12 @@ public class TrapTests
     [Fact]
     public void DeadTrapDropsTheTileAndTheRunnerToDeath()
     {
-        GameControl gc = Play(T(10, 1, 20));
+        GameControl gc = Play(Codes(10, 1, 20));
         Transform tile = On(1, 0);
-        Assert.True(Until(() => R.state == PlayerState._Drop, 1));
-        Assert.InRange(Z, 0.9f, 1.1f);
+        Assert.True(Until(() => Runner.state == PlayerState._Drop, 1));
+        Assert.InRange(RunnerZ, 0.9f, 1.1f);
         Run(0.5f);
-        Assert.True(tile.position.y < 0.4f && R.transform.position.y < 0);
+        Assert.True(tile.position.y < 0.4f && Runner.transform.position.y < 0);
         Assert.True(Until(() => gc.state != GS._Playing, 3));
         Assert.True(tile == null);
         Assert.Equal(GS._DyingPre, gc.state);
@@ -133,44 +133,44 @@ public class TrapTests
     [Fact]
     public void EachTrapTypeActsWhenSteppedOn()
     {
-        GameControl gc = Play(T(10, 1, 21));
-        Assert.True(Until(() => R.state == PlayerState._Stop, 1));
-        Assert.True(Has(PlayerBuff._Froze) && R.buffPrefabs[3].activeSelf && On(1, 0).GetComponent<TrapScript>().bStepped);
-        Assert.Equal(0, R.rig.velocity.z);
+        GameControl gc = Play(Codes(10, 1, 21));
+        Assert.True(Until(() => Runner.state == PlayerState._Stop, 1));
+        Assert.True(Has(PlayerBuff._Froze) && Runner.buffPrefabs[3].activeSelf && On(1, 0).GetComponent<TrapScript>().bStepped);
+        Assert.Equal(0, Runner.rig.velocity.z);
 
-        gc = Play(T(10, 1, 22));
+        gc = Play(Codes(10, 1, 22));
         Until(() => Has(PlayerBuff._Mist), 1);
         Assert.True(gc.mist.activeSelf);
-        Assert.Equal(PlayerState._Normal, R.state);
+        Assert.Equal(PlayerState._Normal, Runner.state);
 
-        Play(T(10, 1, 23));
+        Play(Codes(10, 1, 23));
         Until(() => Has(PlayerBuff._Spdup), 1);
         EngineLoop.Step();
-        Assert.Equal(6, R.rig.velocity.z, 3);
+        Assert.Equal(6, Runner.rig.velocity.z, 3);
 
-        Play(T(10, 1, 24));
+        Play(Codes(10, 1, 24));
         Assert.Equal(5, Hop(1));
 
-        Play(T(10, 6, 25));
-        R.transform.position = new Vector3(0, 0.5f, 5.5f);
+        Play(Codes(10, 6, 25));
+        Runner.transform.position = new Vector3(0, 0.5f, 5.5f);
         Assert.Equal(-5, Hop(6));
     }
 
     [Fact]
     public void JumpLengthFollowsWhatLiesAhead()
     {
-        Play(T(10, 1, 24, 6, 10));
+        Play(Codes(10, 1, 24, 6, 10));
         Assert.Equal(6, Hop(1));
-        Play(T(7, 1, 24, 6, 10));
+        Play(Codes(7, 1, 24, 6, 10));
         Assert.Equal(4, Hop(1));
-        Play(T(10, 1, 24, 6, 2));
+        Play(Codes(10, 1, 24, 6, 2));
         Assert.Equal(5, Hop(1));
-        Play(T(4, 1, 24));
+        Play(Codes(4, 1, 24));
         Assert.Equal(2, Hop(1));
         foreach ((int code, int back) in new[] { (10, -4), (2, -5) })
         {
-            Play(T(10, 0, code, 5, 25));
-            R.transform.position = new Vector3(0, 0.5f, 4.5f);
+            Play(Codes(10, 0, code, 5, 25));
+            Runner.transform.position = new Vector3(0, 0.5f, 4.5f);
             Assert.Equal(back, Hop(5));
         }
     }
@@ -178,19 +178,19 @@ public class TrapTests
     [Fact]
     public void ATrapFiresOnce()
     {
-        Play(T(20, 1, 21));
-        Assert.True(Until(() => R.state == PlayerState._Stop, 1));
+        Play(Codes(20, 1, 21));
+        Assert.True(Until(() => Runner.state == PlayerState._Stop, 1));
         Run(1.8f);
-        Assert.Equal(PlayerState._Stop, R.state);
+        Assert.Equal(PlayerState._Stop, Runner.state);
         Run(0.6f);
-        Assert.True(Z > 2);
+        Assert.True(RunnerZ > 2);
 
         // Back on the trap at 2.8 s, before the track turns at 3 s.
-        Play(T(20, 5, 25));
-        R.transform.position = new Vector3(0, 0.5f, 4.6f);
+        Play(Codes(20, 5, 25));
+        Runner.transform.position = new Vector3(0, 0.5f, 4.6f);
         Assert.Equal(-5, Hop(5));
         Run(2.5f);
-        Assert.True(Z > 5.5f, "a backward trap sent the runner back again");
+        Assert.True(RunnerZ > 5.5f, "a backward trap sent the runner back again");
     }
 }
 
@@ -199,94 +199,94 @@ public class WallTests
     [Fact]
     public void TransDoorHoldsTheRunnerThenLetsItOn()
     {
-        Play(T(10));
+        Play(Codes(10));
         Transform door = Put(2, 0, 3);
         door.localScale = new Vector3(0.15f, 0.01f, 0.15f);
-        Assert.True(Until(() => R.state == PlayerState._Trans, 1));
-        float z = Z;
+        Assert.True(Until(() => Runner.state == PlayerState._Trans, 1));
+        float z = RunnerZ;
         Run(0.3f);
-        Assert.Equal(z, Z);
+        Assert.Equal(z, RunnerZ);
         Assert.True(door.GetComponent<Animation>().IsPlaying("doortrans"));
         Run(0.3f);
         Assert.True(door == null);
-        Assert.Equal(PlayerState._Normal, R.state);
+        Assert.Equal(PlayerState._Normal, Runner.state);
         Run(0.5f);
-        Assert.True(Z > 2.2f);
+        Assert.True(RunnerZ > 2.2f);
     }
 
     [Fact]
     public void SideWallCrashesOnTheSideTheTurnNames()
     {
         // Turn 0 (even): a left wall is passed, a right one crashes.
-        Play(T(10));
+        Play(Codes(10));
         Put(2, 1, 2);
         Transform right = Put(4, 3, 2);
-        Assert.True(Until(() => R.state == PlayerState._Drop, 2));
-        Assert.InRange(Z, 3.4f, 4);
-        Assert.Equal(-0.65f, R.transform.position.x);
+        Assert.True(Until(() => Runner.state == PlayerState._Drop, 2));
+        Assert.InRange(RunnerZ, 3.4f, 4);
+        Assert.Equal(-0.65f, Runner.transform.position.x);
         Assert.True(right.GetComponent<Collider>().isTrigger);
-        Assert.False(R.rig.useGravity);
+        Assert.False(Runner.rig.useGravity);
         Run(0.6f);
-        Assert.True(R.rig.useGravity);
+        Assert.True(Runner.rig.useGravity);
 
         // Turn 1 (odd): face 2 turns to the right and is passed, face 0 to the left and crashes.
-        GameControl gc = Play(T(10));
+        GameControl gc = Play(Codes(10));
         gc.rotChangeRate = 1;
         Put(4, 2, 2);
         Put(5, 0, 2);
-        Assert.True(Until(() => R.state == PlayerState._Drop, 2));
+        Assert.True(Until(() => Runner.state == PlayerState._Drop, 2));
         Assert.Equal(1, gc.timeCount);
-        Assert.InRange(Z, 4.4f, 5);
-        Assert.Equal(0.65f, R.transform.position.x);
+        Assert.InRange(RunnerZ, 4.4f, 5);
+        Assert.Equal(0.65f, Runner.transform.position.x);
     }
 
     [Fact]
     public void FrontWallsStopStunOrShowTheTrick()
     {
-        Play(T(10, 2, 14));
-        Assert.True(Until(() => R.state == PlayerState._Stop, 1));
+        Play(Codes(10, 2, 14));
+        Assert.True(Until(() => Runner.state == PlayerState._Stop, 1));
         Run(0.5f);
-        Assert.Equal(PlayerState._Stop, R.state);
-        Assert.InRange(Z, 1.2f, 1.5f);
+        Assert.Equal(PlayerState._Stop, Runner.state);
+        Assert.InRange(RunnerZ, 1.2f, 1.5f);
         Assert.False(Has(PlayerBuff._Dizz));
 
-        Play(T(10, 1, 23, 3, 14));
-        Assert.True(Until(() => R.state == PlayerState._Stop, 1));
+        Play(Codes(10, 1, 23, 3, 14));
+        Assert.True(Until(() => Runner.state == PlayerState._Stop, 1));
         Assert.True(Has(PlayerBuff._Dizz));
-        Assert.False(R.anim.isPlaying);
+        Assert.False(Runner.anim.isPlaying);
 
-        Play(T(10, 2, 13));
+        Play(Codes(10, 2, 13));
         Put(2, 1, 2);
         Put(2, 2, 2);
-        Assert.True(Until(() => R.state == PlayerState._Stop, 1));
-        Assert.True(R.bStartPlayTrick);
-        Assert.Equal(3, R.trickNumWalls.Count);
-        Assert.All(R.trickNumWalls, w => Assert.True(w.showTrickNum.activeSelf));
+        Assert.True(Until(() => Runner.state == PlayerState._Stop, 1));
+        Assert.True(Runner.bStartPlayTrick);
+        Assert.Equal(3, Runner.trickNumWalls.Count);
+        Assert.All(Runner.trickNumWalls, w => Assert.True(w.showTrickNum.activeSelf));
     }
 
     [Fact]
     public void StrongBreaksAndAvdwlPassesWalls()
     {
-        Play(T(10));
+        Play(Codes(10));
         Put(2, 3, 2);
-        R.AddBuff(PlayerBuff._Strong);
+        Runner.AddBuff(PlayerBuff._Strong);
         Run(1.2f);
-        Assert.Equal(PlayerState._Normal, R.state);
+        Assert.Equal(PlayerState._Normal, Runner.state);
         Assert.Equal(0, Seg(2).GetChild(3).childCount);
 
-        Play(T(10, 2, 14));
+        Play(Codes(10, 2, 14));
         Transform side = Put(3, 3, 2);
-        R.AddBuff(PlayerBuff._Avdwl);
+        Runner.AddBuff(PlayerBuff._Avdwl);
         Run(1.5f);
-        Assert.Equal(PlayerState._Normal, R.state);
-        Assert.True(Z > 4);
+        Assert.Equal(PlayerState._Normal, Runner.state);
+        Assert.True(RunnerZ > 4);
         Assert.True(On(2, 0).GetComponent<Collider>().isTrigger && side.GetComponent<Collider>().isTrigger);
     }
 
     [Fact]
     public void WallWarnsAsTheRunnerNearsAndShrinksAway()
     {
-        Play(T(12, 8, 10));
+        Play(Codes(12, 8, 10));
         WallScript wall = On(8, 0).GetComponent<WallScript>();
         Animator warn = wall.transform.GetChild(0).GetComponent<Animator>();
         EngineLoop.Step();
@@ -295,13 +295,13 @@ public class WallTests
         Assert.False(warn.GetBool("bPlay"));
         Run(0.7f);
         Assert.True(warn.GetBool("bPlay"));
-        R.trickNumWalls.Add(wall);
+        Runner.trickNumWalls.Add(wall);
         wall.PlayShrink();
         Run(0.3f);
         Assert.True(wall != null);
         Run(0.3f);
         Assert.True(wall == null);
-        Assert.Empty(R.trickNumWalls);
+        Assert.Empty(Runner.trickNumWalls);
     }
 }
 
@@ -310,8 +310,8 @@ public class EndTests
     [Fact]
     public void ReachingTheEndRaisesTheDoorAndWins()
     {
-        GameControl gc = Play(T(4));
-        Assert.True(Until(() => R.state == PlayerState._Trans, 2));
+        GameControl gc = Play(Codes(4));
+        Assert.True(Until(() => Runner.state == PlayerState._Trans, 2));
         Assert.True(Has(PlayerBuff._LockRo));
         Assert.Equal(DoorScript.DoorType._Ending, On(4, 0).GetComponent<DoorScript>().type);
         Assert.Equal(4, Seg(4).position.z, 3);
@@ -319,8 +319,8 @@ public class EndTests
         Assert.True(gc.uiWining.activeSelf && !gc.uiPlaying.activeSelf && gc.uiIntro.activeSelf);
         Assert.Equal(2, PlayerPrefs.GetInt("level"));
         Assert.False(gc.bgmSource.isPlaying);
-        Assert.Equal(PlayerState._Wait, R.state);
-        Assert.True(Z < 4);
+        Assert.Equal(PlayerState._Wait, Runner.state);
+        Assert.True(RunnerZ < 4);
         gc.coinNum = 42;
         gc.GotoNextLevel();
         Assert.Equal(GS._Playing, gc.state);
@@ -331,7 +331,7 @@ public class EndTests
     [Fact]
     public void WinnersLevelIsCappedAt99AndTheInterstitialLeadsOn()
     {
-        GameControl gc = Play(T(2), () => PlayerPrefs.SetInt("level", 99));
+        GameControl gc = Play(Codes(2), () => PlayerPrefs.SetInt("level", 99));
         Assert.True(Until(() => gc.state == GS._Wining, 2));
         Assert.Equal(99, gc.curLv);
         Assert.Equal(99, PlayerPrefs.GetInt("level"));
@@ -352,20 +352,20 @@ public class DeathTests
     [Fact]
     public void FallingToDeathShowsTheDeathPageAndItsCountdown()
     {
-        GameControl gc = Play(T(10));
+        GameControl gc = Play(Codes(10));
         Object.DestroyImmediate(Seg(1).gameObject);
         gc.coinNum = 30;
         new GameObject("Junk").transform.parent = GameObject.Find("Testbin").transform;
-        Assert.True(Until(() => R.state == PlayerState._Drop, 1));
-        Assert.True(R.anim.IsPlaying("playerFall"));
+        Assert.True(Until(() => Runner.state == PlayerState._Drop, 1));
+        Assert.True(Runner.anim.IsPlaying("playerFall"));
         Assert.True(Until(() => gc.state != GS._Playing, 3));
         Assert.Equal(GS._DyingPre, gc.state);
         Assert.True(gc.uiDyingPre.activeSelf && gc.dieWatch.activeSelf && gc.dieCountdown.activeSelf);
         Assert.False(gc.rejuButton.activeSelf || gc.bgmSource.isPlaying || gc.dieSkip.activeSelf);
         Assert.Equal(30, PlayerPrefs.GetInt("coin"));
         Assert.Equal(0, GameObject.Find("Testbin").transform.childCount);
-        Assert.Equal(PlayerState._Wait, R.state);
-        Assert.Equal(new Vector3(0, 0.5f, 0), R.transform.position);
+        Assert.Equal(PlayerState._Wait, Runner.state);
+        Assert.Equal(new Vector3(0, 0.5f, 0), Runner.transform.position);
         watchVideoScript wv = gc.dieWatch.GetComponent<watchVideoScript>();
         Run(2.1f);
         Assert.Equal("7", wv.countdownTxt.text);
@@ -409,7 +409,7 @@ public class DeathTests
         Assert.Equal(1, gc.retryCount);
         Assert.Null(gc.inventroy.FindFirstItem(1));
         Assert.Equal(GS._Playing, gc.state);
-        Assert.Equal(PlayerState._Normal, R.state);
+        Assert.Equal(PlayerState._Normal, Runner.state);
     }
 
     [Fact]
@@ -462,7 +462,7 @@ public class DeathTests
         SDKManager.GetInstance().onAdClick("300");
         Run(0.06f);
         Assert.Equal(GS._Playing, gc.state);
-        Assert.Equal(PlayerState._Normal, R.state);
+        Assert.Equal(PlayerState._Normal, Runner.state);
     }
 }
 
@@ -471,10 +471,10 @@ public class BuffItemTests
     [Fact]
     public void ItemBuffBlinksNearItsEndThenEnds()
     {
-        GameControl gc = Play(T(20), () => PlayerPrefs.SetInt("eqpitem", 5));
+        GameControl gc = Play(Codes(20), () => PlayerPrefs.SetInt("eqpitem", 5));
         gc.inventroy.AddItem(5, 1);
-        GameObject fx = R.buffPrefabs[1];
-        R.OnItemClick(R.equipImg.transform);
+        GameObject fx = Runner.buffPrefabs[1];
+        Runner.OnItemClick(Runner.equipImg.transform);
         Run(2.2f);
         Assert.True(fx.activeSelf && Has(PlayerBuff._Avdwl));
         Run(0.2f);
@@ -483,51 +483,51 @@ public class BuffItemTests
         Assert.True(Has(PlayerBuff._Avdwl));
         Run(0.2f);
         Assert.False(Has(PlayerBuff._Avdwl) || fx.activeSelf);
-        Assert.Empty(R.buffs);
+        Assert.Empty(Runner.buffs);
         Assert.Equal(-1, (fx.transform.localRotation * Vector3.forward).z, 3);
     }
 
     [Fact]
     public void BuffRefreshKeepsOneEntryAndExpiryFreesTheRunner()
     {
-        Play(T(20, 1, 21));
-        Assert.True(Until(() => R.state == PlayerState._Stop, 1));
+        Play(Codes(20, 1, 21));
+        Assert.True(Until(() => Runner.state == PlayerState._Stop, 1));
         Run(1);
-        R.AddBuff(PlayerBuff._Froze);
-        Assert.Single(R.buffs);
+        Runner.AddBuff(PlayerBuff._Froze);
+        Assert.Single(Runner.buffs);
         Run(1.5f);
-        Assert.True(R.state == PlayerState._Stop && Has(PlayerBuff._Froze));
+        Assert.True(Runner.state == PlayerState._Stop && Has(PlayerBuff._Froze));
         Assert.True(Until(() => !Has(PlayerBuff._Froze), 1));
-        Assert.Equal(PlayerState._Normal, R.state);
-        Assert.False(R.buffPrefabs[3].activeSelf);
-        Assert.True(R.anim.IsPlaying("playerWalk"));
+        Assert.Equal(PlayerState._Normal, Runner.state);
+        Assert.False(Runner.buffPrefabs[3].activeSelf);
+        Assert.True(Runner.anim.IsPlaying("playerWalk"));
 
-        Play(T(10, 1, 23, 2, 22, 3, 14));
+        Play(Codes(10, 1, 23, 2, 22, 3, 14));
         Assert.True(Until(() => Has(PlayerBuff._Dizz), 1));
         Assert.True(Until(() => !Has(PlayerBuff._Dizz), 2.5f));
-        Assert.False(R.buffPrefabs[4].activeSelf);
-        Assert.True(R.anim.IsPlaying("playerWalk") && G.mist.activeSelf);
+        Assert.False(Runner.buffPrefabs[4].activeSelf);
+        Assert.True(Runner.anim.IsPlaying("playerWalk") && Control.mist.activeSelf);
 
-        R.AddBuff(PlayerBuff._Magni);
+        Runner.AddBuff(PlayerBuff._Magni);
         Die();
-        Assert.Empty(R.buffs);
-        Assert.Equal((PlayerBuff)0, R.buffState);
-        Assert.False(R.buffPrefabs[0].activeSelf || G.mist.activeSelf);
+        Assert.Empty(Runner.buffs);
+        Assert.Equal((PlayerBuff)0, Runner.buffState);
+        Assert.False(Runner.buffPrefabs[0].activeSelf || Control.mist.activeSelf);
     }
 
     [Fact]
     public void EquippedItemIsUsedOnceARunAndReloadedOnRetry()
     {
-        GameControl gc = Play(T(20, 6, 2));
+        GameControl gc = Play(Codes(20, 6, 2));
         gc.inventroy.AddItem(3, 2);
         gc.inventroy.slots[0].OnEquipClick();
         gc.RetryLevel();
         Put(2, 2, 1);
         Put(3, 2, 1);
-        UnityEngine.UI.Button btn = R.equipImg.GetComponent<UnityEngine.UI.Button>();
-        Assert.True(R.equipImg.gameObject.activeSelf && btn.interactable);
+        UnityEngine.UI.Button btn = Runner.equipImg.GetComponent<UnityEngine.UI.Button>();
+        Assert.True(Runner.equipImg.gameObject.activeSelf && btn.interactable);
         int c0 = gc.coinNum;
-        R.OnItemClick(R.equipImg.transform);
+        Runner.OnItemClick(Runner.equipImg.transform);
         Assert.Equal(1, gc.inventroy.slots[0].num);
         Assert.False(btn.interactable);
         Assert.True(Has(PlayerBuff._Magni));
@@ -557,10 +557,10 @@ public class BuffItemTests
         s[1].OnEquipClick();
         Assert.True(!s[0].bEquipped && s[1].bEquipped);
         Assert.Equal(3, PlayerPrefs.GetInt("eqpitem"));
-        Assert.Equal(3, R.equipped.id);
+        Assert.Equal(3, Runner.equipped.id);
         s[1].OnEquipClick();
         Assert.Equal(-1, PlayerPrefs.GetInt("eqpitem"));
-        Assert.Null(R.equipped);
+        Assert.Null(Runner.equipped);
         s[0].OnEquipClick();
         s[2].bEquipped = true;
         s[2].OnEquipClick();
@@ -571,22 +571,22 @@ public class BuffItemTests
     [Fact]
     public void EachItemDoesItsOwnThing()
     {
-        GameControl gc = Play(T(20));
+        GameControl gc = Play(Codes(20));
         for (int i = 1; i <= 6; i++) gc.inventroy.AddItem(i, 1);
         PlayerBuff[] adds = { 0, 0, PlayerBuff._Magni, PlayerBuff._Strong, PlayerBuff._Avdwl, 0 };
         for (int i = 1; i <= 6; i++)
         {
             gc.inventroy.slots[i - 1].OnEquipClick();
             gc.RetryLevel();
-            R.bStartPlayTrick = true;
-            PlayerBuff before = R.buffState;
-            R.OnItemClick(R.equipImg.transform);
-            Assert.Equal(adds[i - 1], R.buffState & ~before);
+            Runner.bStartPlayTrick = true;
+            PlayerBuff before = Runner.buffState;
+            Runner.OnItemClick(Runner.equipImg.transform);
+            Assert.Equal(adds[i - 1], Runner.buffState & ~before);
             Assert.Equal(i == 1, gc.inventroy.FindFirstItem(i) != null);
-            Assert.Equal(i != 2 && i != 5, R.bStartPlayTrick);
+            Assert.Equal(i != 2 && i != 5, Runner.bStartPlayTrick);
             if (i != 2) continue;
             Transform bull = GameObject.Find("ItemBull(Clone)").transform;
-            Assert.Equal(new Vector3(0, 0, Z + 1), bull.position);
+            Assert.Equal(new Vector3(0, 0, RunnerZ + 1), bull.position);
             Assert.Equal(gc.raceTrack, bull.parent);
         }
     }
@@ -598,12 +598,12 @@ public class BuffItemTests
         {
             GameControl gc = Scene.Start(() => PlayerPrefs.SetInt("eqpitem", 4));
             gc.inventroy.AddItem(4, n);
-            R.OnItemClick(R.equipImg.transform);
+            Runner.OnItemClick(Runner.equipImg.transform);
             Die();
             Assert.Equal(n == 1 ? -1 : 4, PlayerPrefs.GetInt("eqpitem"));
-            Assert.Equal(n == 1, R.equipped == null);
+            Assert.Equal(n == 1, Runner.equipped == null);
             gc.RetryLevel();
-            Assert.Equal(n == 2, R.equipImg.gameObject.activeSelf);
+            Assert.Equal(n == 2, Runner.equipImg.gameObject.activeSelf);
         }
     }
 }
