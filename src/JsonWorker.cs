@@ -28,6 +28,11 @@ public static class JsonWorker
         public int itemID;
         public int num;
     }
+    class TrackFile
+    {
+        public List<TrackData> levels;
+        public List<TrackData> pieces;
+    }
     public static List<TrackData> levels;
     public static List<TrackData> pieces;
     static List<ModelData> models;
@@ -79,8 +84,8 @@ public static class JsonWorker
     }
     public static void LoadTracks()
     {
-        JsonData data = JsonMapper.ToObject(Resources.Load<TextAsset>("tracks").text);
-        levels = JsonMapper.ToObject<List<TrackData>>(data["levels"].ToJson());
-        pieces = JsonMapper.ToObject<List<TrackData>>(data["pieces"].ToJson());
+        TrackFile file = JsonMapper.ToObject<TrackFile>(Resources.Load<TextAsset>("tracks").text);
+        levels = file.levels;
+        pieces = file.pieces;
     }
 }
