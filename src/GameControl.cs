@@ -180,8 +180,7 @@ public class GameControl : MonoBehaviour
         int[] tracks = sets[Random.Range(0, sets.Count)].tracks;
         Transform holder = raceTrack.GetChild(0);
         int z = (int)(holder.GetChild(holder.childCount - 1).localPosition.z + 0.5f) + 1;
-        // 0° gives face 0, 90° face 3, 180° face 2, 270° face 1, as PlayerScript.GetFaceNum.
-        int face = (4 - (int)(raceTrack.eulerAngles.z / 90 + 0.5f) % 4) % 4;
+        int face = runner.GetFaceNum();
         for (int i = 0; i < tracks.Length && tracks[i] != 0; i++)
         {
             AddSegment(holder, z + i, tracks[i], face);

@@ -960,7 +960,7 @@ public class PlayerScript : MonoBehaviour
     /// gives 3, 180° gives 2, anything else gives 1. The 1° tolerance absorbs float drift from
     /// rotation.
     /// </summary>
-    int GetFaceNum()
+    public int GetFaceNum()
     {
         if (Mathf.Abs(GameControl.instance.raceTrack.eulerAngles.z) < 1.0f)
         {
