@@ -310,6 +310,10 @@ public class PlayerScript : MonoBehaviour
                 {
 
                     TrapScript trap = dwnHit.collider.gameObject.GetComponent<TrapScript>();
+                    if ((buffState & PlayerBuff._Avdtp) > 0)
+                    {//goes through the trap, which is then used
+                        trap.bStepped = true;
+                    }
                     if (!trap.bStepped)
                     {
                         // This marks the trap used so it fires only once, the types that return
@@ -675,6 +679,7 @@ public class PlayerScript : MonoBehaviour
                 trickNumWalls.Clear();
                 break;
             case Item.Func._AVDTP:
+                AddBuff(PlayerBuff._Avdtp);
                 break;
         }
     }

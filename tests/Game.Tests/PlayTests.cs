@@ -128,6 +128,13 @@ public class TrapTests
         Assert.True(Until(() => gc.state != GS._Playing, 3));
         Assert.True(tile == null);
         Assert.Equal(GS._DyingPre, gc.state);
+
+        // Under _Avdtp (3 s) the first trap is run over; the one met after it drops the runner.
+        gc = Play(Codes(20, 1, 20, 11, 20));
+        gc.rotChangeRate = 100;
+        Runner.AddBuff(PlayerBuff._Avdtp);
+        Assert.True(Until(() => Runner.state == PlayerState._Drop, 4));
+        Assert.InRange(RunnerZ, 10.9f, 11.1f);
     }
 
     [Fact]
@@ -573,7 +580,7 @@ public class BuffItemTests
     {
         GameControl gc = Play(Codes(20));
         for (int i = 1; i <= 6; i++) gc.inventroy.AddItem(i, 1);
-        PlayerBuff[] adds = { 0, 0, PlayerBuff._Magni, PlayerBuff._Strong, PlayerBuff._Avdwl, 0 };
+        PlayerBuff[] adds = { 0, 0, PlayerBuff._Magni, PlayerBuff._Strong, PlayerBuff._Avdwl, PlayerBuff._Avdtp };
         for (int i = 1; i <= 6; i++)
         {
             gc.inventroy.slots[i - 1].OnEquipClick();
