@@ -315,6 +315,19 @@ public class WallTests
 public class EndTests
 {
     [Fact]
+    public void EveryShippedLevelIsWonFromItsStartWithNoInput()
+    {
+        int lv = 0;
+        do
+        {
+            lv++;
+            GameControl gc = Scene.Start(() => PlayerPrefs.SetInt("level", lv));
+            Until(() => gc.state != GS._Playing, 30);
+            Assert.True(gc.state == GS._Wining, "level " + lv + " ends " + gc.state);
+        } while (lv < JsonWorker.levels.Count);
+    }
+
+    [Fact]
     public void ReachingTheEndRaisesTheDoorAndWins()
     {
         GameControl gc = Play(Codes(4));
