@@ -963,11 +963,11 @@ public class PlayerScript : MonoBehaviour
     /// <summary>
     /// Maps the track's z rotation to the child index of the face under the runner: 0° gives 0, 90°
     /// gives 3, 180° gives 2, anything else gives 1. The 1° tolerance absorbs float drift from
-    /// rotation.
+    /// rotation, on either side of 0° too, where a drift below it reads as nearly 360°.
     /// </summary>
     public int GetFaceNum()
     {
-        if (Mathf.Abs(GameControl.instance.raceTrack.eulerAngles.z) < 1.0f)
+        if (Mathf.Abs(GameControl.instance.raceTrack.eulerAngles.z) < 1.0f || GameControl.instance.raceTrack.eulerAngles.z > 359.0f)
         {
             return 0;
         }

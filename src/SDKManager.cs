@@ -10,15 +10,15 @@ public class SDKManager : MonoBehaviour
 {
     static SDKManager instance;
     /// <summary>
-    /// Unity cannot construct a MonoBehaviour with new; GetInstance only returns a usable object
-    /// after Awake has set instance.
+    /// Unity cannot construct a MonoBehaviour with new; called before Awake has set instance,
+    /// GetInstance puts one on a new "SDKManager" object, whose Awake keeps it across scenes.
     /// </summary>
     private SDKManager() { }
     public static SDKManager GetInstance()
     {
         if (instance == null)
         {
-            instance = new SDKManager();
+            instance = new GameObject("SDKManager").AddComponent<SDKManager>();
         }
         return instance;
     }
@@ -244,9 +244,23 @@ public class SDKManager : MonoBehaviour
     {
 
     }
+    /// <summary>
+    /// A failed ad never closes, so the resume that onAdClose would do comes here: a failed
+    /// full-screen ad still shows the state's panel, time runs again unless ADcode is 103, and
+    /// ADcode is reset.
+    /// </summary>
     public void onAdFailed(object obj)
     {
         Debug.Log(obj);
+        if ((string)obj == "200")
+        {
+            GameControl.instance.SetGObyState();
+        }
+        if (ADcode != 103)
+        {
+            Time.timeScale = 1;
+        }
+        ADcode = -1;
     }
     /// <summary>
     /// Only rewarded-ad clicks count; the running total is saved under "wctotal".

@@ -24,15 +24,23 @@ public class Signup : MonoBehaviour
     private DateTime signData;
     /// <summary>
     /// Reads the current time from a web time service instead of the device clock. Uses the text
-    /// after the first '=' and its first 10 characters as Unix seconds.
+    /// after the first '=' and its first 10 characters as Unix seconds. When the service cannot be
+    /// reached or answers in another form, the device clock stands in.
     /// </summary>
     public IEnumerator GetDate()
     {
         WWW www = new WWW(ntpUrl);
         yield return www;
-        // Throws if the response has no '=' or fewer than 10 characters after it.
-        string dateTimeString = www.text.Split('=')[1].Substring(0, 10);
-        today = GetTime(dateTimeString);
+        try
+        {
+            string dateTimeString = www.text.Split('=')[1].Substring(0, 10);
+            today = GetTime(dateTimeString);
+        }
+        catch (Exception e)
+        {
+            Debug.Log(www.error ?? e.Message);
+            today = DateTime.Now;
+        }
         Debug.Log(today);
         // With nothing saved, DateTime.MinValue is used, so the first sign-in never matches today.
         signData = DateTime.Parse(PlayerPrefs.GetString(SignDataPrefs, DateTime.MinValue.ToString()));
@@ -64,8 +72,8 @@ public class Signup : MonoBehaviour
     }
     public void OnSignClick()
     {
-        // Allows at most one sign-in per calendar day.
-        if (!IsOneDay(signData, today))
+        // Allows at most one sign-in per calendar day, and no more in a week than there are days.
+        if (!IsOneDay(signData, today) && signNum < toggles.Length)
         {
             signNum++;
             signData = today;

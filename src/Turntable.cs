@@ -89,18 +89,18 @@ public class Turntable : MonoBehaviour
         datas.Clear();
         datas = new List<Data>();
         // The weights here total 1+4+40+40+8+7 = 100.
-        Data d1 = new Data { sprite = GameControl.instance.inventroy.itemimgs[1], Explain = "复活", probability = 1, groupID = 1 };
-        Data d2 = new Data { sprite = GameControl.instance.inventroy.itemimgs[0], Explain = "✖\uFE0F50", probability = 4, groupID = 2 };
-        Data d3 = new Data { sprite = GameControl.instance.inventroy.itemimgs[2], Explain = "手雷", probability = 40, groupID = 3 };
-        Data d4 = new Data { sprite = GameControl.instance.inventroy.itemimgs[0], Explain = "✖\uFE0F5", probability = 40, groupID = 3 };
+        Data d1 = new Data { sprite = GameControl.instance.inventroy.itemimgs[1], Explain = "复活", probability = 1, itemID = 1, num = 1, groupID = 1 };
+        Data d2 = new Data { sprite = GameControl.instance.inventroy.itemimgs[0], Explain = "✖\uFE0F50", probability = 4, itemID = 0, num = 50, groupID = 2 };
+        Data d3 = new Data { sprite = GameControl.instance.inventroy.itemimgs[2], Explain = "手雷", probability = 40, itemID = 2, num = 1, groupID = 3 };
+        Data d4 = new Data { sprite = GameControl.instance.inventroy.itemimgs[0], Explain = "✖\uFE0F5", probability = 40, itemID = 0, num = 5, groupID = 3 };
         int i = Random.Range(3, 7);
-        Data d5 = new Data { sprite = GameControl.instance.inventroy.itemimgs[i], Explain = ItemFactory.GetItem(i).shortname, probability = 8, groupID = 4 };
+        Data d5 = new Data { sprite = GameControl.instance.inventroy.itemimgs[i], Explain = ItemFactory.GetItem(i).shortname, probability = 8, itemID = i, num = 1, groupID = 4 };
         int j;
         do
         {
             j = Random.Range(3, 7);
         } while (j == i);
-        Data d6 = new Data { sprite = GameControl.instance.inventroy.itemimgs[j], Explain = ItemFactory.GetItem(j).shortname, probability = 7, groupID = 4 };
+        Data d6 = new Data { sprite = GameControl.instance.inventroy.itemimgs[j], Explain = ItemFactory.GetItem(j).shortname, probability = 7, itemID = j, num = 1, groupID = 4 };
         List<Data> item = new List<Data> { d1, d2, d3, d4, d5, d6 };
         //概率随机
         for (int a = 0; a < 6;)

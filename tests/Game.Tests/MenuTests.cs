@@ -174,6 +174,20 @@ public class SignInTests
         Assert.True(gc.signmodule.toggles[2].isOn);
         gc.signmodule.OnSignClick();
         Assert.Equal(3, PlayerPrefs.GetInt(Signup.SignNumPrefs));
+
+        // Offline the device clock stands in; a week holds no more sign-ins than toggles.
+        string proxy = Environment.GetEnvironmentVariable("http_proxy");
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
+        try
+        {
+            gc = Scene.Start(() => { Saved(DateTime.Now); PlayerPrefs.SetInt(Signup.SignNumPrefs, 7); });
+            AwaitDate(gc.signmodule);
+        }
+        finally { Environment.SetEnvironmentVariable("http_proxy", proxy); }
+        Assert.True(gc.signmodule.toggles[6].isOn);
+        today.SetValue(gc.signmodule, DateTime.Now.AddDays(1));
+        gc.signmodule.OnSignClick();
+        Assert.Equal(7, PlayerPrefs.GetInt(Signup.SignNumPrefs));
     }
 
     static void Saved(DateTime at)
@@ -229,6 +243,8 @@ public class WheelTests
     {
         GameControl gc = Scene.Start();
         Turntable wheel = gc.drawModule;
+        wheel.RandDataNew();
+        wheel.BuildGOByData();
         int[] weights = { 4, 1, 40, 40, 8, 7 };
         for (int i = 0; i < 6; i++) wheel.datas[i].probability = weights[i];
         // A roll of 4 falls just past the first weight; 99 in the last slice.
@@ -241,6 +257,7 @@ public class WheelTests
             Assert.True(wheel.panel.activeSelf);
             Assert.Equal(slice, Land(gc));
             Assert.Equal((wheel.datas[slice].itemID, wheel.datas[slice].num), (gc.presid, gc.presnum));
+            Assert.True(gc.presnum > 0 && wheel.datas[slice].sprite == gc.inventroy.itemimgs[gc.presid]);
             gc.uiPresent.SetActive(false);
         }
         wheel.OnClickTurnoff();

@@ -97,6 +97,8 @@ public class RunTests
         Assert.Equal(-1, Round(gc.raceTrack.up.x));
         Run(1);
         Assert.Equal(1, Round(gc.raceTrack.up.y));
+        gc.raceTrack.Rotate(0, 0, -0.5f, Space.World);
+        Assert.Equal(0, Runner.GetFaceNum());
         Runner.AddBuff(PlayerBuff._LockRo);
         Run(1);
         Assert.Equal(1, Round(gc.raceTrack.up.y));
@@ -459,6 +461,11 @@ public class DeathTests
             Run(0.06f);
             Assert.True(gc.uiDyingPre.activeSelf && Time.timeScale == 1 && SDKManager.GetInstance().bFsCd == (ad || cooling));
         }
+        Scene.Start(() => PlayerPrefs.SetInt("level", 3));
+        EngineLoop.Step();
+        Die();
+        GameObject.Find("SDKManager").SendMessage("onAdFailed", "200");
+        Assert.True(Control.uiDyingPre.activeSelf && Time.timeScale == 1);
     }
 
     [Fact]
