@@ -277,7 +277,6 @@ public class PlayerScript : MonoBehaviour
     }
     public void RayTest()
     {
-        var max = GetComponent<BoxCollider>().bounds.max;
         var center = GetComponent<BoxCollider>().bounds.center;
         var min = GetComponent<BoxCollider>().bounds.min;
 
