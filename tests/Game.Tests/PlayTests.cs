@@ -426,7 +426,7 @@ public class DeathTests
         watchVideoScript wv = gc.dieWatch.GetComponent<watchVideoScript>();
         Assert.False(gc.rejuButton.activeSelf);
         Assert.True(gc.dieWatch.activeSelf && gc.dieCountdown.activeSelf);
-        Assert.Equal((watchVideoScript.DelegateOnClickVideo)gc.OnRetryClick, wv.OnClickReju);
+        Assert.Equal(gc.OnRetryClick, wv.OnClickReju);
         wv.OnItemRejuClick();
         Assert.Equal(1, gc.retryCount);
         Assert.Null(gc.inventroy.FindFirstItem(1));
