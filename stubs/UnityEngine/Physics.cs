@@ -26,15 +26,15 @@ namespace UnityEngine
         Vector3 c, s = Vector3.one;
         [NonSerialized] int v = -1;
         [NonSerialized] Bounds b;
-        public Vector3 center { get => c; set { c = value; EngineLoop.tv++; } }
-        public Vector3 size { get => s; set { s = value; EngineLoop.tv++; } }
+        public Vector3 center { get => c; set { c = value; EngineLoop.transformVersion++; } }
+        public Vector3 size { get => s; set { s = value; EngineLoop.transformVersion++; } }
 
         /// <summary>World AABB of the transformed box (cached until any transform changes).</summary>
         public override Bounds bounds
         {
             get
             {
-                if (v == EngineLoop.tv) return b;
+                if (v == EngineLoop.transformVersion) return b;
                 var e = s / 2;
                 Vector3 mn = transform.TransformPoint(c - e), mx = mn;
                 for (int i = 1; i < 8; i++)
@@ -43,7 +43,7 @@ namespace UnityEngine
                     mn = Vector3.Min(mn, p);
                     mx = Vector3.Max(mx, p);
                 }
-                v = EngineLoop.tv;
+                v = EngineLoop.transformVersion;
                 return b = new Bounds((mn + mx) / 2, mx - mn);
             }
         }

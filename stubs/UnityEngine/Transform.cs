@@ -14,9 +14,9 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        public Vector3 localPosition { get => lp; set { lp = value; EngineLoop.tv++; } }
-        public Quaternion localRotation { get => lr; set { lr = value; EngineLoop.tv++; } }
-        public Vector3 localScale { get => ls; set { ls = value; EngineLoop.tv++; } }
+        public Vector3 localPosition { get => lp; set { lp = value; EngineLoop.transformVersion++; } }
+        public Quaternion localRotation { get => lr; set { lr = value; EngineLoop.transformVersion++; } }
+        public Vector3 localScale { get => ls; set { ls = value; EngineLoop.transformVersion++; } }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
@@ -77,7 +77,7 @@ namespace UnityEngine
             par?.children.Remove(this);
             par = p;
             p?.children.Add(this);
-            EngineLoop.tv++;
+            EngineLoop.transformVersion++;
         }
 
         public void Translate(float x, float y, float z) => position += rotation * new Vector3(x, y, z);
